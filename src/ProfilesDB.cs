@@ -189,6 +189,7 @@ namespace PRFDB
         /// Function that logins the user.
         /// It actually relies on a FastGetUser function.
         /// Accepts accid and pwd arguments.
+        /// Records accid as the logged in user.
         /// Returns UserTemplate type.
         /// Throws an ArgumentException if either user is not presented or password is not correct.
         /// </summary>
@@ -199,6 +200,7 @@ namespace PRFDB
             var userTemplate = FastGetUser(accid);
             if(userTemplate == null) throw new ArgumentException("Failed to find a user.");
             if (!userTemplate.CheckPassword(pwd)) throw new ArgumentException("Failed to find a user.");
+            File.WriteAllText(@"C:\RENVIMEX\PLATFORM\profiler\config\user", AHSEncryption.Encrypt(accid));
             return userTemplate;
         }
         /// <summary>

@@ -8,7 +8,7 @@ namespace PRFDB.Platform
 
         public static bool IsSupported(string PatchVersion)
         {
-            return RequestedPatchVersion == PatchVersion;
+            return IsAllowedAnyVersion || RequestedPatchVersion == PatchVersion;
         }
     }
 }
