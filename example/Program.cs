@@ -12,7 +12,7 @@ namespace PRFDB.Example
         public static void Main()
         {
             // accid;name;password;bio;level;region;avatar;elevated;member;banned;apps;awards;friends
-            File.WriteAllText(@"C:\RENVIMEX\PLATFORM\profiler\config\profiler", AHSEncryption.Encrypt(
+            File.WriteAllText(@"C:\RENVIMEX\PLATFORM\profiler\config\profiler", AesEncryption.Encrypt(
                 "1001;Alice;secret;Hello there;12;EU;@alice;1;1;0;app1,app2;gold;1002\r\n" +
                 "1002;Bob;hunter2;Just Bob;3;US;default;0;1;0;all;;1001\r\n" +
                 "1003;Carol;pass;Banned;1;EU;default;0;0;1;app1;;"));

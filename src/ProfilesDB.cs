@@ -135,7 +135,7 @@ namespace PRFDB
         {
             if (!File.Exists(DBPath)) throw new Exception("File 'file://profiler/config/reg/profiler' is damaged or missing!");
             var users = new List<UserTemplate>();
-            var p1 = AHSEncryption.Decrypt(File.ReadAllText(DBPath));
+            var p1 = AesEncryption.Decrypt(File.ReadAllText(DBPath));
             // Split the input by \r\n.
             var p2 = p1.Split(new[] { "\r", "\n", "\r\n", "\n\r" }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var line in p2)
@@ -152,7 +152,7 @@ namespace PRFDB
         private static UserTemplate FastGetUser(string accid)
         {
             if (!File.Exists(DBPath)) throw new Exception("File 'file://profiler/config/reg/profiler' is damaged or missing!");
-            var p1 = AHSEncryption.Decrypt(File.ReadAllText(DBPath));
+            var p1 = AesEncryption.Decrypt(File.ReadAllText(DBPath));
             var p2 = p1.Split(new[] { "\r", "\n", "\r\n", "\n\r" }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var line in p2)
             {
@@ -200,7 +200,7 @@ namespace PRFDB
             var userTemplate = FastGetUser(accid);
             if(userTemplate == null) throw new ArgumentException("Failed to find a user.");
             if (!userTemplate.CheckPassword(pwd)) throw new ArgumentException("Failed to find a user.");
-            File.WriteAllText(@"C:\RENVIMEX\PLATFORM\profiler\config\user", AHSEncryption.Encrypt(accid));
+            File.WriteAllText(@"C:\RENVIMEX\PLATFORM\profiler\config\user", AesEncryption.Encrypt(accid));
             return userTemplate;
         }
         /// <summary>
@@ -238,7 +238,7 @@ namespace PRFDB
         /// <returns></returns>
         public static bool CheckAppIDOwned(string appid)
         {
-            var userTemplate = FastGetUser(AHSEncryption.Decrypt(File.ReadAllText(@"C:\RENVIMEX\PLATFORM\profiler\config\user")));
+            var userTemplate = FastGetUser(AesEncryption.Decrypt(File.ReadAllText(@"C:\RENVIMEX\PLATFORM\profiler\config\user")));
             if (userTemplate == null) return false;
             if (userTemplate.AppsOwned.Contains("all")) return true;
             return userTemplate.AppsOwned.Contains(appid);
@@ -249,14 +249,14 @@ namespace PRFDB
         /// <returns>UserTemplate of an account that is logged in.</returns>
         public static UserTemplate GetLoginedUser()
         {
-            return FastGetUser(AHSEncryption.Decrypt(File.ReadAllText(@"C:\RENVIMEX\PLATFORM\profiler\config\user")));
+            return FastGetUser(AesEncryption.Decrypt(File.ReadAllText(@"C:\RENVIMEX\PLATFORM\profiler\config\user")));
         }
     }
 
     /// <summary>
     /// Encryption Class. Uses AES.
     /// </summary>
-    static class AHSEncryption
+    static class AesEncryption
     {
         private static readonly byte[] AesKey = Encoding.UTF8.GetBytes("PLACEHOLDER_KEY!");
         private static readonly byte[] AesIV = Encoding.UTF8.GetBytes("PLACEHOLDER_IV!!");

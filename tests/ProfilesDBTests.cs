@@ -18,7 +18,7 @@ namespace PRFDB.Tests
         public ProfilesDBTests()
         {
             File.Delete(UserPath);
-            File.WriteAllText(DBPath, AHSEncryption.Encrypt(string.Join("\r\n",
+            File.WriteAllText(DBPath, AesEncryption.Encrypt(string.Join("\r\n",
                 "// accid;name;password;bio;level;region;avatar;elevated;member;banned;apps;awards;friends",
                 "1001;Alice;pw1;Hello;12;EU;@alice;0;1;0;app1,app2;gold,silver;1002",
                 "1002;Bob;pw2;Hi;3;US;default;0;0;1;all;;1001",
