@@ -135,10 +135,10 @@ namespace PRFDB
         {
             if (!File.Exists(DBPath)) throw new Exception("File 'file://profiler/config/reg/profiler' is damaged or missing!");
             var users = new List<UserTemplate>();
-            var p1 = AesEncryption.Decrypt(File.ReadAllText(DBPath));
+            var decrypted = AesEncryption.Decrypt(File.ReadAllText(DBPath));
             // Split the input by \r\n.
-            var p2 = p1.Split(new[] { "\r", "\n", "\r\n", "\n\r" }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (var line in p2)
+            var lines = decrypted.Split(new[] { "\r", "\n", "\r\n", "\n\r" }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (var line in lines)
             {
                 if (line.StartsWith("//") | line.StartsWith("#")) continue;
                 var eachUserData = line.Split(new [] {';'});
@@ -152,9 +152,9 @@ namespace PRFDB
         private static UserTemplate FastGetUser(string accid)
         {
             if (!File.Exists(DBPath)) throw new Exception("File 'file://profiler/config/reg/profiler' is damaged or missing!");
-            var p1 = AesEncryption.Decrypt(File.ReadAllText(DBPath));
-            var p2 = p1.Split(new[] { "\r", "\n", "\r\n", "\n\r" }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (var line in p2)
+            var decrypted = AesEncryption.Decrypt(File.ReadAllText(DBPath));
+            var lines = decrypted.Split(new[] { "\r", "\n", "\r\n", "\n\r" }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (var line in lines)
             {
                 if (line.StartsWith("//") | line.StartsWith("#")) continue;
                 if (!line.StartsWith(accid + ";")) continue;
